@@ -1,0 +1,14 @@
+namespace DSLCommon
+{
+    /// <summary>
+    /// The kinds of other documents.
+    /// </summary>
+    public enum DocumentType
+    {
+        Pdf,
+        Word,
+        Excel,
+        Image,
+        Other
+    }
+}

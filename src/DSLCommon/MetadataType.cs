@@ -1,0 +1,10 @@
+namespace DSLCommon
+{
+    public enum MetadataType
+    {
+        CFD,
+        CFDI,
+        CFDI33,
+        OtherDocument
+    }
+}
