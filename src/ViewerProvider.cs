@@ -1065,7 +1065,8 @@ namespace DigitalStorage
         /// Validates each uploaded document, writes its metadata into a new temp folder, then
         /// indexes that folder once. The result holds exactly one message per input document, in
         /// input order. A document that fails gets an error message and does not stop the others.
-        /// The folder is created before the loop and is not deleted here.
+        /// A failure to index the folder is thrown. The folder is created before the loop and is
+        /// not deleted here.
         /// </summary>
         internal List<string> ProcessDocuments(List<UploadDocument> listToProcess, ControlTagSaci ct)
         {
@@ -1161,13 +1162,13 @@ namespace DigitalStorage
                 // Indexing runs once for the whole folder, after every file, including when every
                 // file failed.
                 IDigitalStorage integradora = new DigitalStorage();
-                // Failures here, or anywhere else outside the per-file handler, are swallowed. The
-                // messages collected so far are still returned, and any message reporting OK does
-                // not show whether indexing succeeded.
+                // Failures here, or anywhere else outside the per-file handler, reach the caller,
+                // so no message reports OK for a file that was not indexed.
                 integradora.IndexDirectory(ct.GuidDSL, _tempDirectory);
             }
             catch (Exception)
             {
+                throw;
             }
             return messages;
         }

@@ -118,6 +118,11 @@ namespace DigitalStorage.Tests
             Assert.StartsWith("File :guid.xml|Error: 0|", messages[7]);
             Assert.StartsWith("File:valid.xml|Estatus: OK ", messages[8]);
             Assert.Equal(valid.guidDocument, Search<PVAlmacenados>(guidDSL, ViewType.CFDI).Single().GuidDocument);
+
+            // A DSL whose index can't be opened fails the upload instead of reporting its files OK.
+            Guid unavailable = Guid.NewGuid();
+            File.WriteAllText(Path.Combine((string)new ConfigurationClient().GetValue("DigitalStorage", "AppSettings", "indexLocationPath"), unavailable.ToString()), "");
+            Assert.ThrowsAny<IOException>(() => Process(unavailable, valid));
         }
 
         [Theory]
