@@ -49,10 +49,14 @@ namespace DigitalStorage.Tests
             return new ViewerProvider().ProcessDocuments(documents.ToList(), new ControlTagSaci { GuidDSL = guidDSL, timeZone = MexicoCity });
         }
 
+        static string IndexPath(Guid guidDSL)
+        {
+            return Path.Combine((string)new ConfigurationClient().GetValue("DigitalStorage", "AppSettings", "indexLocationPath"), guidDSL.ToString());
+        }
+
         static List<T> Search<T>(Guid guidDSL, ViewType viewType)
         {
-            string pathIndex = (string)new ConfigurationClient().GetValue("DigitalStorage", "AppSettings", "indexLocationPath");
-            using (IndexStorage storage = new IndexStorage(Path.Combine(pathIndex, guidDSL.ToString())))
+            using (IndexStorage storage = new IndexStorage(IndexPath(guidDSL)))
             {
                 return new ViewerProvider(viewType).GetHeaderFromDocuments(DocumentSearcher.GetAllDocuments(storage)).Cast<T>().ToList();
             }
@@ -121,7 +125,7 @@ namespace DigitalStorage.Tests
 
             // A DSL whose index can't be opened fails the upload instead of reporting its files OK.
             Guid unavailable = Guid.NewGuid();
-            File.WriteAllText(Path.Combine((string)new ConfigurationClient().GetValue("DigitalStorage", "AppSettings", "indexLocationPath"), unavailable.ToString()), "");
+            File.WriteAllText(IndexPath(unavailable), "");
             Assert.ThrowsAny<IOException>(() => Process(unavailable, valid));
         }
 
