@@ -61,7 +61,7 @@ namespace DigitalStorage
             _pathIndex = (string)_config.GetValue("DigitalStorage", "AppSettings", "indexLocationPath");
         }
         #endregion
-        #region Metods
+        #region Methods
         /// <summary>
         /// Each input string is a JSON array of name/value terms for one document, and it becomes
         /// exactly one row, in input order. An empty input list returns an empty list. A malformed
@@ -74,11 +74,11 @@ namespace DigitalStorage
 
             try
             {
-                foreach (string indextr in indexTerms)
+                foreach (string indexEntry in indexTerms)
                 {
                     // Deserializing the literal JSON "null" gives a null list, and ProcessTerms
                     // then throws when it enumerates it.
-                    List<IndexTerm> listIndexTerms = JsonConvert.DeserializeObject<List<IndexTerm>>(indextr);
+                    List<IndexTerm> listIndexTerms = JsonConvert.DeserializeObject<List<IndexTerm>>(indexEntry);
                     // A new row per document, so values never carry over between documents.
                     var result = FactoryResult();
                     // ProcessTerms only sets properties on the row it is given. The ref lets it
@@ -155,45 +155,45 @@ namespace DigitalStorage
         /// </summary>
         private void ProcessTerms(List<IndexTerm> listIndexTerms, ref PVResult result, ViewType viewType)
         {
-            foreach (IndexTerm tipe in listIndexTerms)
+            foreach (IndexTerm term in listIndexTerms)
             {
                 switch (viewType)
                 {
                     case ViewType.CFD:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             // The CFD listing takes party data from the receptor terms, while CFDI
                             // takes it from the emisor terms.
                             case "guid":
-                                ((PVAlmacenados)result).GuidDocument = tipe.Value;
+                                ((PVAlmacenados)result).GuidDocument = term.Value;
                                 break;
 
                             case "fecha":
                                 // The value is a count of DateTime ticks, for example
                                 // "630822816000000000" gives 1 Jan 2000 00:00. The resulting Kind
                                 // is Unspecified, so no time zone is applied here.
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVAlmacenados)result).Fecha = fecha;
                                 break;
 
                             case "serie":
-                                ((PVAlmacenados)result).Serie = tipe.Value;
+                                ((PVAlmacenados)result).Serie = term.Value;
                                 break;
 
                             case "folio":
-                                ((PVAlmacenados)result).Folio = tipe.Value;
+                                ((PVAlmacenados)result).Folio = term.Value;
                                 break;
 
                             case "tipocomprobante":
-                                ((PVAlmacenados)result).TipoComprobante = tipe.Value;
+                                ((PVAlmacenados)result).TipoComprobante = term.Value;
                                 break;
 
                             // A failed parse leaves totalConvert at 0, for example "12,5x" gives 0
                             // rather than an error.
                             case "total":
                                 var totalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
 
                                 try
                                 {
@@ -205,9 +205,9 @@ namespace DigitalStorage
                                     // and the catch below then stores the total unsigned. A
                                     // tipocomprobante term with a null Value counts as not being
                                     // an expense.
-                                    if (listIndexTerms.First(tipe1 => tipe1.Name == "tipocomprobante").Value != "egreso")
+                                    if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "egreso")
                                     {
-                                        if (listIndexTerms.First(tipe1 => tipe1.Name == "tipocomprobante").Value != "E") {
+                                        if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "E") {
                                             ((PVAlmacenados)result).Total = totalConvert;
                                         }
                                         else
@@ -228,41 +228,41 @@ namespace DigitalStorage
 
                             // In this listing the name and tax id columns show the receptor.
                             case "receptor nombre":
-                                ((PVAlmacenados)result).RazonSocial = tipe.Value;
+                                ((PVAlmacenados)result).RazonSocial = term.Value;
                                 break;
 
                             case "receptor rfc":
-                                ((PVAlmacenados)result).RFC = tipe.Value;
+                                ((PVAlmacenados)result).RFC = term.Value;
                                 break;
 
                             case "uuid":
-                                ((PVAlmacenados)result).UUID = tipe.Value;
+                                ((PVAlmacenados)result).UUID = term.Value;
                                 break;
                             case "appStatus":
-                                ((PVAlmacenados)result).EstatusDoc = tipe.Value;
+                                ((PVAlmacenados)result).EstatusDoc = term.Value;
                                 break;
                             case "referencia":
-                                ((PVAlmacenados)result).Referencia = tipe.Value;
+                                ((PVAlmacenados)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVAlmacenados)result).Observaciones = tipe.Value;
+                                ((PVAlmacenados)result).Observaciones = term.Value;
                                 break;
                             case "appNoPaymentStatus":
-                                ((PVAlmacenados)result).EstadoPagado = tipe.Value;
+                                ((PVAlmacenados)result).EstadoPagado = term.Value;
                                 break;
                             case "DocumentReferences":
                                 {
-                                    string docummentRef = tipe.Value;
+                                    string documentRef = term.Value;
                                     // Both null and empty mean the document has no references. A
                                     // non-empty value must be a JSON array of references, or the
                                     // deserialize throws and aborts the batch.
-                                    if (docummentRef != null && docummentRef.Length > 0)
+                                    if (documentRef != null && documentRef.Length > 0)
                                     {
-                                        var _docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(docummentRef);
+                                        var docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(documentRef);
                                         // Each association flag is only ever set to true here.
                                         // Several references of the same type set it once, and
                                         // reference types with no case leave every flag unchanged.
-                                        foreach (MetadataDocumentRef itmDocRef in _docRefs)
+                                        foreach (MetadataDocumentRef itmDocRef in docRefs)
                                         {
                                             switch (itmDocRef.ApplicationType)
                                             {
@@ -286,41 +286,41 @@ namespace DigitalStorage
                         }
                         break;
                     case ViewType.CFDI:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVAlmacenados)result).GuidDocument = tipe.Value;
+                                ((PVAlmacenados)result).GuidDocument = term.Value;
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVAlmacenados)result).Fecha = fecha;
                                 break;
 
                             case "serie":
-                                ((PVAlmacenados)result).Serie = tipe.Value;
+                                ((PVAlmacenados)result).Serie = term.Value;
                                 break;
 
                             case "folio":
-                                ((PVAlmacenados)result).Folio = tipe.Value;
+                                ((PVAlmacenados)result).Folio = term.Value;
                                 break;
 
                             case "tipocomprobante":
-                                ((PVAlmacenados)result).TipoComprobante = tipe.Value;
+                                ((PVAlmacenados)result).TipoComprobante = term.Value;
                                 break;
 
                             case "total":
                                 var totalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
                                 try
                                 {
                                     // Same sign rule as for CFD: "egreso" or "E" makes the total
                                     // negative, and a missing tipocomprobante term leaves it
                                     // positive.
-                                    if (listIndexTerms.First(tipe1 => tipe1.Name == "tipocomprobante").Value != "egreso")
+                                    if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "egreso")
                                     {
-                                        if (listIndexTerms.First(tipe1 => tipe1.Name == "tipocomprobante").Value != "E") {
+                                        if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "E") {
                                             ((PVAlmacenados)result).Total = totalConvert;
                                         }
                                         else
@@ -341,47 +341,47 @@ namespace DigitalStorage
 
                             // Unlike CFD, this listing shows the emisor's name and tax id.
                             case "emisor nombre":
-                                ((PVAlmacenados)result).RazonSocial = tipe.Value;
+                                ((PVAlmacenados)result).RazonSocial = term.Value;
                                 break;
 
                             case "emisor rfc":
-                                ((PVAlmacenados)result).RFC = tipe.Value;
+                                ((PVAlmacenados)result).RFC = term.Value;
                                 break;
 
                             case "uuid":
-                                ((PVAlmacenados)result).UUID = tipe.Value;
+                                ((PVAlmacenados)result).UUID = term.Value;
                                 break;
                             case "appStatus":
-                                ((PVAlmacenados)result).EstatusDoc = tipe.Value;
+                                ((PVAlmacenados)result).EstatusDoc = term.Value;
                                 break;
                             case "referencia":
-                                ((PVAlmacenados)result).Referencia = tipe.Value;
+                                ((PVAlmacenados)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVAlmacenados)result).Observaciones = tipe.Value;
+                                ((PVAlmacenados)result).Observaciones = term.Value;
                                 break;
                             case "usuarioresponsable":
-                                ((PVAlmacenados)result).Responsable = tipe.Value;
+                                ((PVAlmacenados)result).Responsable = term.Value;
                                 break;
                             case "estado validacion":
                                 // Null and empty leave the status unset. Any other value besides
                                 // "OK", including a different casing such as "ok", shows as
                                 // invalid.
-                                if (tipe.Value != "" && tipe.Value != null)
+                                if (term.Value != "" && term.Value != null)
                                 {
-                                    ((PVAlmacenados)result).ValidationStatus = tipe.Value == "OK" ? "Válido" : "Inválido";
+                                    ((PVAlmacenados)result).ValidationStatus = term.Value == "OK" ? "Válido" : "Inválido";
                                 }
                                 break;
                             case "appNoPaymentStatus":
-                                ((PVAlmacenados)result).EstadoPagado = tipe.Value;
+                                ((PVAlmacenados)result).EstadoPagado = term.Value;
                                 break;
                             case "DocumentReferences":
                                 {
-                                    string docummentRef = tipe.Value;
-                                    if (docummentRef != null && docummentRef.Length > 0)
+                                    string documentRef = term.Value;
+                                    if (documentRef != null && documentRef.Length > 0)
                                     {
-                                        var _docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(docummentRef);
-                                        foreach (MetadataDocumentRef itmDocRef in _docRefs)
+                                        var docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(documentRef);
+                                        foreach (MetadataDocumentRef itmDocRef in docRefs)
                                         {
                                             switch (itmDocRef.ApplicationType)
                                             {
@@ -400,25 +400,25 @@ namespace DigitalStorage
                                     break;
                                 }
                             case "proceso":
-                                ((PVAlmacenados)result).Proceso = tipe.Value;
+                                ((PVAlmacenados)result).Proceso = term.Value;
                                 break;
                         }
                         break;
                     case ViewType.OtherDocument:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVOthers)result).GuidDocument = tipe.Value;
+                                ((PVOthers)result).GuidDocument = term.Value;
                                 break;
 
                             case "timeStamp":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVOthers)result).Fecha = fecha;
                                 break;
 
                             case "archivo origen":
-                                ((PVOthers)result).Nombre = tipe.Value;
+                                ((PVOthers)result).Nombre = term.Value;
                                 break;
 
                             // The value is kept only if it is the exact, case-sensitive name of a
@@ -426,35 +426,35 @@ namespace DigitalStorage
                             // Otherwise Tipo keeps its default. A null value is replaced with ""
                             // first because Enum.IsDefined throws on null.
                             case "documentType":
-                                var valor = tipe.Value != null ? tipe.Value : "";
+                                var valor = term.Value != null ? term.Value : "";
                                 if (Enum.IsDefined(typeof(DocumentType), valor))
                                 {
                                     ((PVOthers)result).Tipo = valor;
                                 }
                                 break;
                             case "referencia":
-                                ((PVOthers)result).Referencia = tipe.Value;
+                                ((PVOthers)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVOthers)result).Observaciones = tipe.Value;
+                                ((PVOthers)result).Observaciones = term.Value;
                                 break;
                             case "usuarioresponsable":
-                                ((PVOthers)result).Responsable = tipe.Value;
+                                ((PVOthers)result).Responsable = term.Value;
                                 break;
                             case "proceso":
-                                ((PVOthers)result).Proceso = tipe.Value;
+                                ((PVOthers)result).Proceso = term.Value;
                                 break;
                         }
                         break;
                     case ViewType.Nomina:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVReciboNomina)result).GuidDocument = tipe.Value;
+                                ((PVReciboNomina)result).GuidDocument = term.Value;
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVReciboNomina)result).Fecha = fecha;
                                 break;
@@ -463,53 +463,53 @@ namespace DigitalStorage
                             // type.
                             case "total":
                                 var totalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
                                 ((PVReciboNomina)result).Total = totalConvert;
                                 break;
 
                             case "Nom SubTotal":
                                 var subtotalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out subtotalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out subtotalConvert);
                                 ((PVReciboNomina)result).SubTotal = subtotalConvert;
                                 break;
 
                             case "Nom Descuento":
                                 var descuentoConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out descuentoConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out descuentoConvert);
                                 ((PVReciboNomina)result).Descuento = descuentoConvert;
                                 break;
 
                             case "uuid":
-                                ((PVReciboNomina)result).UUID = tipe.Value;
+                                ((PVReciboNomina)result).UUID = term.Value;
                                 break;
                             case "appStatus":
-                                ((PVReciboNomina)result).EstatusDoc = tipe.Value;
+                                ((PVReciboNomina)result).EstatusDoc = term.Value;
                                 break;
 
                             case "receptor nombre":
-                                ((PVReciboNomina)result).NombreEmpleado = tipe.Value;
+                                ((PVReciboNomina)result).NombreEmpleado = term.Value;
                                 break;
 
                             case "receptor rfc":
-                                ((PVReciboNomina)result).RFC = tipe.Value;
+                                ((PVReciboNomina)result).RFC = term.Value;
                                 break;
 
                             case "Nom FechaPago":
                                 // The three payroll dates use the same tick encoding as "fecha",
                                 // so a non-numeric value aborts the batch.
-                                var valueFechaPago = Convert.ToInt64(tipe.Value);
+                                var valueFechaPago = Convert.ToInt64(term.Value);
                                 var fechaPago = new DateTime(valueFechaPago);
                                 ((PVReciboNomina)result).FechaPago = fechaPago;
                                 break;
 
                             case "Nom FechaInicialPago":
-                                var valueFechaInicialPago = Convert.ToInt64(tipe.Value);
+                                var valueFechaInicialPago = Convert.ToInt64(term.Value);
                                 var fechaInicialPago = new DateTime(valueFechaInicialPago);
                                 ((PVReciboNomina)result).FechaInicialPago = fechaInicialPago;
                                 break;
 
                             case "Nom FechaFinalPago":
-                                var valueFechaFinalPago = Convert.ToInt64(tipe.Value);
+                                var valueFechaFinalPago = Convert.ToInt64(term.Value);
                                 var fechaFinalPago = new DateTime(valueFechaFinalPago);
                                 ((PVReciboNomina)result).FechaFinalPago = fechaFinalPago;
                                 break;
@@ -517,12 +517,12 @@ namespace DigitalStorage
                             // Only the invoice and payment flags apply to payroll. A
                             // purchase-order reference is ignored here.
                             case "DocumentReferences":
-                                string docummentRef = tipe.Value;
+                                string documentRef = term.Value;
 
-                                if (docummentRef != null && docummentRef.Length > 0)
+                                if (documentRef != null && documentRef.Length > 0)
                                 {
-                                    var _docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(docummentRef);
-                                    foreach (MetadataDocumentRef itmDocRef in _docRefs)
+                                    var docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(documentRef);
+                                    foreach (MetadataDocumentRef itmDocRef in docRefs)
                                     {
                                         switch (itmDocRef.ApplicationType)
                                         {
@@ -538,52 +538,52 @@ namespace DigitalStorage
                                 break;
 
                             case "Nom Departamento":
-                                ((PVReciboNomina)result).Departamento = tipe.Value;
+                                ((PVReciboNomina)result).Departamento = term.Value;
                                 break;
                             case "Nom NumEmpleado":
-                                ((PVReciboNomina)result).NumEmpleado = tipe.Value;
+                                ((PVReciboNomina)result).NumEmpleado = term.Value;
                                 break;
                             case "Nom NumSeguridadSocial":
-                                ((PVReciboNomina)result).NumSeguridadSocial = tipe.Value;
+                                ((PVReciboNomina)result).NumSeguridadSocial = term.Value;
                                 break;
 
                             case "Nom RegistroPatronal":
-                                ((PVReciboNomina)result).RegistroPatronal = tipe.Value;
+                                ((PVReciboNomina)result).RegistroPatronal = term.Value;
                                 break;
                             case "Nom PeriodicidadPago":
-                                ((PVReciboNomina)result).PeriodicidadPago = periodicidadPagoDesc(tipe.Value);
+                                ((PVReciboNomina)result).PeriodicidadPago = periodicidadPagoDesc(term.Value);
                                 break;
                             case "observaciones":
-                                ((PVReciboNomina)result).Observaciones = tipe.Value;
+                                ((PVReciboNomina)result).Observaciones = term.Value;
                                 break;
                             case "Nom Periodo":
-                                ((PVReciboNomina)result).Periodo = tipe.Value;
+                                ((PVReciboNomina)result).Periodo = term.Value;
                                 break;
                             case "Nom Ejercicio":
-                                ((PVReciboNomina)result).Ejercicio = tipe.Value;
+                                ((PVReciboNomina)result).Ejercicio = term.Value;
                                 break;
                             // Kept as text, unlike the other payroll amounts, so no parsing or
                             // zero fallback is applied.
                             case "Nom NetoRecibo":
-                                ((PVReciboNomina)result).NetoRecibo = tipe.Value;
+                                ((PVReciboNomina)result).NetoRecibo = term.Value;
                                 break;
 
                             case "Nom Retencion":
                                 var retencionConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out retencionConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out retencionConvert);
                                 ((PVReciboNomina)result).TotalImpuestosRetenidos = retencionConvert;
                                 break;
                         }
                         break;
                     case ViewType.RetencionINE:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVRetenciones)result).GuidDocument = tipe.Value;
+                                ((PVRetenciones)result).GuidDocument = term.Value;
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVRetenciones)result).Fecha = fecha;
                                 break;
@@ -591,46 +591,46 @@ namespace DigitalStorage
                             // Withholding documents supply their folio under "folioStr", not
                             // "folio".
                             case "folioStr":
-                                ((PVRetenciones)result).Folio = tipe.Value;
+                                ((PVRetenciones)result).Folio = term.Value;
                                 break;
 
                             // RetencionINE reads the emisor party, while CompPagoNodoRet10 below
                             // reads the receptor into the same columns.
                             case "emisor rfc":
-                                ((PVRetenciones)result).RFC = tipe.Value;
+                                ((PVRetenciones)result).RFC = term.Value;
                                 break;
 
                             case "emisor nombre":
-                                ((PVRetenciones)result).RazonSocial = tipe.Value;
+                                ((PVRetenciones)result).RazonSocial = term.Value;
                                 break;
 
                             // Withholding totals are always unsigned.
                             case "total":
                                 var totalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
                                 ((PVRetenciones)result).Total = totalConvert;
                                 break;
                             case "usuarioresponsable":
-                                ((PVRetenciones)result).Responsable = tipe.Value;
+                                ((PVRetenciones)result).Responsable = term.Value;
                                 break;
                             case "ClaveDescripcion":
-                                ((PVRetenciones)result).TipoComplemento = tipe.Value;
+                                ((PVRetenciones)result).TipoComplemento = term.Value;
                                 break;
                             case "referencia":
-                                ((PVRetenciones)result).Referencia = tipe.Value;
+                                ((PVRetenciones)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVRetenciones)result).Observaciones = tipe.Value;
+                                ((PVRetenciones)result).Observaciones = term.Value;
                                 break;
 
                             // Only invoice and payment references set flags for withholdings.
                             case "DocumentReferences":
-                                string docummentRef = tipe.Value;
+                                string documentRef = term.Value;
 
-                                if (docummentRef != null && docummentRef.Length > 0)
+                                if (documentRef != null && documentRef.Length > 0)
                                 {
-                                    var _docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(docummentRef);
-                                    foreach (MetadataDocumentRef itmDocRef in _docRefs)
+                                    var docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(documentRef);
+                                    foreach (MetadataDocumentRef itmDocRef in docRefs)
                                     {
                                         switch (itmDocRef.ApplicationType)
                                         {
@@ -646,75 +646,75 @@ namespace DigitalStorage
                                 break;
 
                             case "uuid":
-                                ((PVRetenciones)result).UUID = tipe.Value;
+                                ((PVRetenciones)result).UUID = term.Value;
                                 break;
 
                             case "estado validacion":
-                                if (tipe.Value != "" && tipe.Value != null)
+                                if (term.Value != "" && term.Value != null)
                                 {
-                                    ((PVRetenciones)result).ValidationStatus = tipe.Value == "OK" ? "Válido" : "Inválido";
+                                    ((PVRetenciones)result).ValidationStatus = term.Value == "OK" ? "Válido" : "Inválido";
                                 }
                                 break;
                             case "appNoPaymentStatus":
-                                ((PVRetenciones)result).EstadoPagado = tipe.Value;
+                                ((PVRetenciones)result).EstadoPagado = term.Value;
                                 break;
                         }
                         break;
                     case ViewType.CompPagoNodoRet10:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVRetenciones)result).GuidDocument = tipe.Value;
+                                ((PVRetenciones)result).GuidDocument = term.Value;
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVRetenciones)result).Fecha = fecha;
                                 break;
 
                             case "folioStr":
-                                ((PVRetenciones)result).Folio = tipe.Value;
+                                ((PVRetenciones)result).Folio = term.Value;
                                 break;
 
                             // Mirror of RetencionINE, except the party columns come from the
                             // receptor.
                             case "receptor rfc":
-                                ((PVRetenciones)result).RFC = tipe.Value;
+                                ((PVRetenciones)result).RFC = term.Value;
                                 break;
 
                             case "receptor nombre":
-                                ((PVRetenciones)result).RazonSocial = tipe.Value;
+                                ((PVRetenciones)result).RazonSocial = term.Value;
                                 break;
 
                             case "total":
                                 var totalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
                                 ((PVRetenciones)result).Total = totalConvert;
                                 break;
                             case "usuarioresponsable":
-                                ((PVRetenciones)result).Responsable = tipe.Value;
+                                ((PVRetenciones)result).Responsable = term.Value;
                                 break;
                             case "ClaveDescripcion":
-                                ((PVRetenciones)result).TipoComplemento = tipe.Value;
+                                ((PVRetenciones)result).TipoComplemento = term.Value;
                                 break;
                             case "referencia":
-                                ((PVRetenciones)result).Referencia = tipe.Value;
+                                ((PVRetenciones)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVRetenciones)result).Observaciones = tipe.Value;
+                                ((PVRetenciones)result).Observaciones = term.Value;
                                 break;
 
                             // This view has no "estado validacion" case, so ValidationStatus is
                             // never set for it.
                             case "DocumentReferences":
                                 {
-                                    string docummentRef = tipe.Value;
+                                    string documentRef = term.Value;
 
-                                    if (docummentRef != null && docummentRef.Length > 0)
+                                    if (documentRef != null && documentRef.Length > 0)
                                     {
-                                        var _docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(docummentRef);
-                                        foreach (MetadataDocumentRef itmDocRef in _docRefs)
+                                        var docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(documentRef);
+                                        foreach (MetadataDocumentRef itmDocRef in docRefs)
                                         {
                                             switch (itmDocRef.ApplicationType)
                                             {
@@ -730,107 +730,107 @@ namespace DigitalStorage
                                     break;
                                 }
                             case "uuid":
-                                ((PVRetenciones)result).UUID = tipe.Value;
+                                ((PVRetenciones)result).UUID = term.Value;
                                 break;
 
                             case "appNoPaymentStatus":
-                                ((PVRetenciones)result).EstadoPagado = tipe.Value;
+                                ((PVRetenciones)result).EstadoPagado = term.Value;
                                 break;
                         }
                         break;
                     case ViewType.DContaBan:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVDoctosContaBan)result).GuidDocument = tipe.Value;
+                                ((PVDoctosContaBan)result).GuidDocument = term.Value;
                                 break;
 
                             // The date comes from "EmisionDate" with the same tick encoding as the
                             // other views.
                             case "EmisionDate":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVDoctosContaBan)result).Fecha = fecha;
                                 break;
 
                             case "type":
-                                ((PVDoctosContaBan)result).Tipo = tipe.Value;
+                                ((PVDoctosContaBan)result).Tipo = term.Value;
                                 break;
 
                             case "Anio":
-                                ((PVDoctosContaBan)result).Anio = tipe.Value;
+                                ((PVDoctosContaBan)result).Anio = term.Value;
                                 break;
 
                             case "Mes":
-                                ((PVDoctosContaBan)result).Mes = tipe.Value;
+                                ((PVDoctosContaBan)result).Mes = term.Value;
                                 break;
 
                             case "periodoDesc":
-                                ((PVDoctosContaBan)result).PeriodoDescripcion = tipe.Value;
+                                ((PVDoctosContaBan)result).PeriodoDescripcion = term.Value;
                                 break;
                             case "noOperacion":
-                                ((PVDoctosContaBan)result).NoOperacion = tipe.Value;
+                                ((PVDoctosContaBan)result).NoOperacion = term.Value;
                                 break;
                             // These hold document guids as stored text, with no parsing or checks.
                             case "GuidAcuseXML":
-                                ((PVDoctosContaBan)result).GuidAcuseXML = tipe.Value;
+                                ((PVDoctosContaBan)result).GuidAcuseXML = term.Value;
                                 break;
                             case "GuidAcusePDF":
-                                ((PVDoctosContaBan)result).GuidAcusePDF = tipe.Value;
+                                ((PVDoctosContaBan)result).GuidAcusePDF = term.Value;
                                 break;                                
                             case "referencia":
-                                ((PVDoctosContaBan)result).Referencia = tipe.Value;
+                                ((PVDoctosContaBan)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVDoctosContaBan)result).Observaciones = tipe.Value;
+                                ((PVDoctosContaBan)result).Observaciones = term.Value;
                                 break;
 
                             case "appStatus":
-                                ((PVDoctosContaBan)result).EstatusDoc = tipe.Value;
+                                ((PVDoctosContaBan)result).EstatusDoc = term.Value;
                                 break;
                         }
                         break;
                     case ViewType.Pagos:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVPayments)result).GuidDocument = tipe.Value;
+                                ((PVPayments)result).GuidDocument = term.Value;
                                 break;
 
                             // Pagos shows the emisor party and Pagos10 shows the receptor.
                             // Otherwise the two cases map the same terms.
                             case "emisor rfc":
-                                ((PVPayments)result).RFC = tipe.Value;
+                                ((PVPayments)result).RFC = term.Value;
                                 break;
 
                             case "emisor nombre":
-                                ((PVPayments)result).RazonSocial = tipe.Value;
+                                ((PVPayments)result).RazonSocial = term.Value;
                                 break;
 
                             case "serie":
-                                ((PVPayments)result).Serie = tipe.Value;
+                                ((PVPayments)result).Serie = term.Value;
                                 break;
 
                             case "folio":
-                                ((PVPayments)result).Folio = tipe.Value;
+                                ((PVPayments)result).Folio = term.Value;
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVPayments)result).Fecha = fecha;
                                 break;
 
                             case "monedap":
-                                ((PVPayments)result).Moneda = tipe.Value;
+                                ((PVPayments)result).Moneda = term.Value;
                                 break;
 
                             case "formadepagop":
-                                ((PVPayments)result).FormaPago = tipe.Value;
+                                ((PVPayments)result).FormaPago = term.Value;
                                 break;
 
                             case "tipocambiop":
-                                ((PVPayments)result).TipoCambio = tipe.Value;
+                                ((PVPayments)result).TipoCambio = term.Value;
                                 break;
 
                             // For payments only the exact value "egreso" makes the total negative.
@@ -838,10 +838,10 @@ namespace DigitalStorage
                             // tipocomprobante term also leaves it positive.
                             case "total":
                                 var totalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
                                 try
                                 {
-                                    if (listIndexTerms.First(tipe1 => tipe1.Name == "tipocomprobante").Value != "egreso")
+                                    if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "egreso")
                                     {
                                         ((PVPayments)result).Total = totalConvert;
                                     }
@@ -860,60 +860,60 @@ namespace DigitalStorage
                             // show a negative total next to a positive amount.
                             case "monto":
                                 var montoConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out montoConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out montoConvert);
                                 ((PVPayments)result).Monto = montoConvert;
                                 break;
 
                             case "rfcemisorctaord":
-                                ((PVPayments)result).RfcEmisorCtaOrd = tipe.Value;
+                                ((PVPayments)result).RfcEmisorCtaOrd = term.Value;
                                 break;
 
                             case "ctaordenante":
-                                ((PVPayments)result).CtaOrdenante = tipe.Value;
+                                ((PVPayments)result).CtaOrdenante = term.Value;
                                 break;
 
                             case "rfcemisorctaben":
-                                ((PVPayments)result).RfcEmisorCtaBen = tipe.Value;
+                                ((PVPayments)result).RfcEmisorCtaBen = term.Value;
                                 break;
 
                             case "ctabeneficiario":
-                                ((PVPayments)result).CtaBeneficiario = tipe.Value;
+                                ((PVPayments)result).CtaBeneficiario = term.Value;
                                 break;
 
                             case "uuid":
-                                ((PVPayments)result).UUID = tipe.Value;
+                                ((PVPayments)result).UUID = term.Value;
                                 break;
 
                             case "numoperacion":
-                                ((PVPayments)result).NumOperacion = tipe.Value;
+                                ((PVPayments)result).NumOperacion = term.Value;
                                 break;
 
                             case "appStatus":
-                                ((PVPayments)result).EstatusDoc = tipe.Value;
+                                ((PVPayments)result).EstatusDoc = term.Value;
                                 break;
 
                             case "estado validacion":
-                                if (tipe.Value != "" && tipe.Value != null)
+                                if (term.Value != "" && term.Value != null)
                                 {
-                                    ((PVPayments)result).ValidationStatus = tipe.Value == "OK" ? "Válido" : "Inválido";
+                                    ((PVPayments)result).ValidationStatus = term.Value == "OK" ? "Válido" : "Inválido";
                                 }
                                 break;
                             case "referencia":
-                                ((PVPayments)result).Referencia = tipe.Value;
+                                ((PVPayments)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVPayments)result).Observaciones = tipe.Value;
+                                ((PVPayments)result).Observaciones = term.Value;
                                 break;
                             // Only invoice references set a flag for payments. The other
                             // association flags stay at their defaults.
                             case "DocumentReferences":
                                 {
-                                    string docummentRef = tipe.Value;
+                                    string documentRef = term.Value;
 
-                                    if (docummentRef != null && docummentRef.Length > 0)
+                                    if (documentRef != null && documentRef.Length > 0)
                                     {
-                                        var _docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(docummentRef);
-                                        foreach (MetadataDocumentRef itmDocRef in _docRefs)
+                                        var docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(documentRef);
+                                        foreach (MetadataDocumentRef itmDocRef in docRefs)
                                         {
                                             switch (itmDocRef.ApplicationType)
                                             {
@@ -930,52 +930,52 @@ namespace DigitalStorage
                         }
                         break;
                     case ViewType.Pagos10:
-                        switch (tipe.Name)
+                        switch (term.Name)
                         {
                             case "guid":
-                                ((PVPayments)result).GuidDocument = tipe.Value;
+                                ((PVPayments)result).GuidDocument = term.Value;
                                 break;
 
                             case "receptor rfc":
-                                ((PVPayments)result).RFC = tipe.Value;
+                                ((PVPayments)result).RFC = term.Value;
                                 break;
 
                             case "receptor nombre":
-                                ((PVPayments)result).RazonSocial = tipe.Value;
+                                ((PVPayments)result).RazonSocial = term.Value;
                                 break;
 
                             case "serie":
-                                ((PVPayments)result).Serie = tipe.Value;
+                                ((PVPayments)result).Serie = term.Value;
                                 break;
 
                             case "folio":
-                                ((PVPayments)result).Folio = tipe.Value;
+                                ((PVPayments)result).Folio = term.Value;
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(tipe.Value);
+                                var valueFecha = Convert.ToInt64(term.Value);
                                 var fecha = new DateTime(valueFecha);
                                 ((PVPayments)result).Fecha = fecha;
                                 break;
 
                             case "monedap":
-                                ((PVPayments)result).Moneda = tipe.Value;
+                                ((PVPayments)result).Moneda = term.Value;
                                 break;
 
                             case "formadepagop":
-                                ((PVPayments)result).FormaPago = tipe.Value;
+                                ((PVPayments)result).FormaPago = term.Value;
                                 break;
 
                             case "tipocambiop":
-                                ((PVPayments)result).TipoCambio = tipe.Value;
+                                ((PVPayments)result).TipoCambio = term.Value;
                                 break;
 
                             case "total":
                                 var totalConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
                                 try
                                 {
-                                    if (listIndexTerms.First(tipe1 => tipe1.Name == "tipocomprobante").Value != "egreso")
+                                    if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "egreso")
                                     {
                                         ((PVPayments)result).Total = totalConvert;
                                     }
@@ -992,58 +992,58 @@ namespace DigitalStorage
 
                             case "monto":
                                 var montoConvert = new decimal();
-                                decimal.TryParse(tipe.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out montoConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out montoConvert);
                                 ((PVPayments)result).Monto = montoConvert;
                                 break;
 
                             case "rfcemisorctaord":
-                                ((PVPayments)result).RfcEmisorCtaOrd = tipe.Value;
+                                ((PVPayments)result).RfcEmisorCtaOrd = term.Value;
                                 break;
 
                             case "ctaordenante":
-                                ((PVPayments)result).CtaOrdenante = tipe.Value;
+                                ((PVPayments)result).CtaOrdenante = term.Value;
                                 break;
 
                             case "rfcemisorctaben":
-                                ((PVPayments)result).RfcEmisorCtaBen = tipe.Value;
+                                ((PVPayments)result).RfcEmisorCtaBen = term.Value;
                                 break;
 
                             case "ctabeneficiario":
-                                ((PVPayments)result).CtaBeneficiario = tipe.Value;
+                                ((PVPayments)result).CtaBeneficiario = term.Value;
                                 break;
 
                             case "uuid":
-                                ((PVPayments)result).UUID = tipe.Value;
+                                ((PVPayments)result).UUID = term.Value;
                                 break;
 
                             case "numoperacion":
-                                ((PVPayments)result).NumOperacion = tipe.Value;
+                                ((PVPayments)result).NumOperacion = term.Value;
                                 break;
 
                             case "appStatus":
-                                ((PVPayments)result).EstatusDoc = tipe.Value;
+                                ((PVPayments)result).EstatusDoc = term.Value;
                                 break;
 
                             case "estado validacion":
-                                if (tipe.Value != "" && tipe.Value != null)
+                                if (term.Value != "" && term.Value != null)
                                 {
-                                    ((PVPayments)result).ValidationStatus = tipe.Value == "OK" ? "Válido" : "Inválido";
+                                    ((PVPayments)result).ValidationStatus = term.Value == "OK" ? "Válido" : "Inválido";
                                 }
                                 break;
                             case "referencia":
-                                ((PVPayments)result).Referencia = tipe.Value;
+                                ((PVPayments)result).Referencia = term.Value;
                                 break;
                             case "observaciones":
-                                ((PVPayments)result).Observaciones = tipe.Value;
+                                ((PVPayments)result).Observaciones = term.Value;
                                 break;
                             case "DocumentReferences":
                                 {
-                                    string docummentRef = tipe.Value;
+                                    string documentRef = term.Value;
 
-                                    if (docummentRef != null && docummentRef.Length > 0)
+                                    if (documentRef != null && documentRef.Length > 0)
                                     {
-                                        var _docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(docummentRef);
-                                        foreach (MetadataDocumentRef itmDocRef in _docRefs)
+                                        var docRefs = JsonConvert.DeserializeObject<List<MetadataDocumentRef>>(documentRef);
+                                        foreach (MetadataDocumentRef itmDocRef in docRefs)
                                         {
                                             switch (itmDocRef.ApplicationType)
                                             {

@@ -39,7 +39,7 @@ namespace DigitalStorage.Documents
             _requiresUuid = requiresUuid;
         }
         #endregion
-        #region Metods
+        #region Methods
         protected abstract void RemoveAddenda();
 
         /// <summary>
