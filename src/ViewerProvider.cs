@@ -49,14 +49,14 @@ namespace DigitalStorage
         /// </summary>
         public ViewerProvider()
         {
-            _config = new SaciReferences.ConfigurationServices.ConfigurationClient();
+            _config = new ConfigurationClient();
             // A cast to string. A stored value of another type throws InvalidCastException, and a
             // missing value yields null.
             _pathIndex = (string)_config.GetValue("DigitalStorage", "AppSettings", "indexLocationPath");
         }
         public ViewerProvider(ViewType viewType)
         {
-            _config = new SaciReferences.ConfigurationServices.ConfigurationClient();
+            _config = new ConfigurationClient();
             _viewType = viewType;
             _pathIndex = (string)_config.GetValue("DigitalStorage", "AppSettings", "indexLocationPath");
         }
@@ -1090,7 +1090,7 @@ namespace DigitalStorage
                             var objCFD = Serializer.DeserializeObject<DSLCommon.CFD.Comprobante>(document.fileDecompressed);
                             // new Guid throws FormatException for a malformed guidDocument, and
                             // the catch below reports it as an error for this file alone.
-                            var doc = new global::DigitalStorage.Documents.DocumentCFD(ct.GuidDSL, new Guid(document.guidDocument), objCFD, ct.timeZone);
+                            var doc = new DocumentCFD(ct.GuidDSL, new Guid(document.guidDocument), objCFD, ct.timeZone);
                             // Validation comes before SetMetadata, so a document that fails
                             // validation leaves no metadata in the folder to be indexed.
                             doc.ValidateDocumentRemoveAddenda(ct.timeZone);
@@ -1099,7 +1099,7 @@ namespace DigitalStorage
                         else if (document.type == MetadataType.CFDI)
                         {
                             var objCFDI = Serializer.DeserializeObject<DSLCommon.CFDI.Comprobante>(document.fileDecompressed);
-                            var doc = new global::DigitalStorage.Documents.DocumentCFDI(ct.GuidDSL, new Guid(document.guidDocument), objCFDI, ct.timeZone);
+                            var doc = new DocumentCFDI(ct.GuidDSL, new Guid(document.guidDocument), objCFDI, ct.timeZone);
                             doc.ValidateDocumentRemoveAddenda(ct.timeZone);
                             doc.SetMetadata(_tempDirectory, true);
                         }
@@ -1108,7 +1108,7 @@ namespace DigitalStorage
                             // CFDI33 uploads go through the same deserialization and document
                             // class as CFDI.
                             var objCFDI = Serializer.DeserializeObject<DSLCommon.CFDI.Comprobante>(document.fileDecompressed);
-                            var doc = new global::DigitalStorage.Documents.DocumentCFDI(ct.GuidDSL, new Guid(document.guidDocument), objCFDI, ct.timeZone);
+                            var doc = new DocumentCFDI(ct.GuidDSL, new Guid(document.guidDocument), objCFDI, ct.timeZone);
                             doc.ValidateDocumentRemoveAddenda(ct.timeZone);
                             doc.SetMetadata(_tempDirectory, true);
                         }
