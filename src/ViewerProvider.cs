@@ -1072,7 +1072,6 @@ namespace DigitalStorage
         {
             List<string> messages = new List<string>();
 
-            int howMany = 0;
             // GetRandomFileName gives a name that is not predictable, so concurrent calls do not
             // share a folder.
             _tempDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -1122,37 +1121,27 @@ namespace DigitalStorage
                         // Format of the success message: "File:<name>|Estatus: OK
                         // |Tipo:<type>|GuidDocument: <guid>". Callers can split it on '|'.
                         messages.Add("File:" + document.fileName + "|Estatus: OK |Tipo:" + document.type.ToString() + "|GuidDocument: " + document.guidDocument);
-                        // Counts the successes. The value is not returned.
-                        howMany++;
                     }
                     catch (Exception ex)
                     {
                         StringBuilder stbErrorDetail = new StringBuilder();
-                        string detailErrorException = ex.Message + " | ";
-
-                        // This replaces the message set just above, so the detail comes only from
-                        // the error handler.
-                        detailErrorException = DSLErrorHandler.GetDetailErrorMessageExeption(ex);
+                        string detailErrorException = DSLErrorHandler.GetDetailErrorMessageExeption(ex);
 
                         stbErrorDetail.Append("File :" + document.fileName);
 
                         if (ex is ExceptionDSL)
                         {
-                            string errorCode;
-
                             // DSL errors report the converted code followed by the exception's own
                             // message.
-                            errorCode = DSLErrorHandler.DSLErrorConvert(((ExceptionDSL)ex).CodeError).AdminPAQCode;
+                            string errorCode = DSLErrorHandler.DSLErrorConvert(((ExceptionDSL)ex).CodeError).AdminPAQCode;
 
-                            stbErrorDetail.Append("|Error: " + errorCode + "|" + ((ExceptionDSL)ex).Message + "|" + detailErrorException);
+                            stbErrorDetail.Append("|Error: " + errorCode + "|" + ex.Message + "|" + detailErrorException);
                         }
                         else
                         {
-                            string errorCode;
-                            // The converted code is not used. The message always reports error 0
-                            // for exceptions that are not DSL errors.
-                            errorCode = DSLErrorHandler.DSLErrorConvert("12499").AdminPAQCode;
-                            stbErrorDetail.Append("|Error: 0" + "|" + detailErrorException);
+                            // Exceptions that are not DSL errors report the general error code, 0.
+                            string errorCode = DSLErrorHandler.DSLErrorConvert("12499").AdminPAQCode;
+                            stbErrorDetail.Append("|Error: " + errorCode + "|" + detailErrorException);
                         }
 
                         messages.Add(stbErrorDetail.ToString());
