@@ -172,9 +172,7 @@ namespace DigitalStorage
                                 // The value is a count of DateTime ticks, for example
                                 // "630822816000000000" gives 1 Jan 2000 00:00. The resulting Kind
                                 // is Unspecified, so no time zone is applied here.
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVAlmacenados)result).Fecha = fecha;
+                                ((PVAlmacenados)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "serie":
@@ -293,9 +291,7 @@ namespace DigitalStorage
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVAlmacenados)result).Fecha = fecha;
+                                ((PVAlmacenados)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "serie":
@@ -412,9 +408,7 @@ namespace DigitalStorage
                                 break;
 
                             case "timeStamp":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVOthers)result).Fecha = fecha;
+                                ((PVOthers)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "archivo origen":
@@ -454,9 +448,7 @@ namespace DigitalStorage
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVReciboNomina)result).Fecha = fecha;
+                                ((PVReciboNomina)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             // Payroll totals are stored unsigned, with no check on the receipt
@@ -497,21 +489,15 @@ namespace DigitalStorage
                             case "Nom FechaPago":
                                 // The three payroll dates use the same tick encoding as "fecha",
                                 // so a non-numeric value aborts the batch.
-                                var valueFechaPago = Convert.ToInt64(term.Value);
-                                var fechaPago = new DateTime(valueFechaPago);
-                                ((PVReciboNomina)result).FechaPago = fechaPago;
+                                ((PVReciboNomina)result).FechaPago = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "Nom FechaInicialPago":
-                                var valueFechaInicialPago = Convert.ToInt64(term.Value);
-                                var fechaInicialPago = new DateTime(valueFechaInicialPago);
-                                ((PVReciboNomina)result).FechaInicialPago = fechaInicialPago;
+                                ((PVReciboNomina)result).FechaInicialPago = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "Nom FechaFinalPago":
-                                var valueFechaFinalPago = Convert.ToInt64(term.Value);
-                                var fechaFinalPago = new DateTime(valueFechaFinalPago);
-                                ((PVReciboNomina)result).FechaFinalPago = fechaFinalPago;
+                                ((PVReciboNomina)result).FechaFinalPago = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             // Only the invoice and payment flags apply to payroll. A
@@ -583,9 +569,7 @@ namespace DigitalStorage
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVRetenciones)result).Fecha = fecha;
+                                ((PVRetenciones)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             // Withholding documents supply their folio under "folioStr", not
@@ -668,9 +652,7 @@ namespace DigitalStorage
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVRetenciones)result).Fecha = fecha;
+                                ((PVRetenciones)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "folioStr":
@@ -748,9 +730,7 @@ namespace DigitalStorage
                             // The date comes from "EmisionDate" with the same tick encoding as the
                             // other views.
                             case "EmisionDate":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVDoctosContaBan)result).Fecha = fecha;
+                                ((PVDoctosContaBan)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "type":
@@ -816,9 +796,7 @@ namespace DigitalStorage
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVPayments)result).Fecha = fecha;
+                                ((PVPayments)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "monedap":
@@ -953,9 +931,7 @@ namespace DigitalStorage
                                 break;
 
                             case "fecha":
-                                var valueFecha = Convert.ToInt64(term.Value);
-                                var fecha = new DateTime(valueFecha);
-                                ((PVPayments)result).Fecha = fecha;
+                                ((PVPayments)result).Fecha = new DateTime(Convert.ToInt64(term.Value));
                                 break;
 
                             case "monedap":
