@@ -190,8 +190,7 @@ namespace DigitalStorage
                             // A failed parse leaves totalConvert at 0, for example "12,5x" gives 0
                             // rather than an error.
                             case "total":
-                                var totalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal totalConvert);
 
                                 try
                                 {
@@ -307,8 +306,7 @@ namespace DigitalStorage
                                 break;
 
                             case "total":
-                                var totalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal totalConvert);
                                 try
                                 {
                                     // Same sign rule as for CFD: "egreso" or "E" makes the total
@@ -454,20 +452,17 @@ namespace DigitalStorage
                             // Payroll totals are stored unsigned, with no check on the receipt
                             // type.
                             case "total":
-                                var totalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal totalConvert);
                                 ((PVReciboNomina)result).Total = totalConvert;
                                 break;
 
                             case "Nom SubTotal":
-                                var subtotalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out subtotalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal subtotalConvert);
                                 ((PVReciboNomina)result).SubTotal = subtotalConvert;
                                 break;
 
                             case "Nom Descuento":
-                                var descuentoConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out descuentoConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal descuentoConvert);
                                 ((PVReciboNomina)result).Descuento = descuentoConvert;
                                 break;
 
@@ -555,8 +550,7 @@ namespace DigitalStorage
                                 break;
 
                             case "Nom Retencion":
-                                var retencionConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out retencionConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal retencionConvert);
                                 ((PVReciboNomina)result).TotalImpuestosRetenidos = retencionConvert;
                                 break;
                         }
@@ -590,8 +584,7 @@ namespace DigitalStorage
 
                             // Withholding totals are always unsigned.
                             case "total":
-                                var totalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal totalConvert);
                                 ((PVRetenciones)result).Total = totalConvert;
                                 break;
                             case "usuarioresponsable":
@@ -670,8 +663,7 @@ namespace DigitalStorage
                                 break;
 
                             case "total":
-                                var totalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal totalConvert);
                                 ((PVRetenciones)result).Total = totalConvert;
                                 break;
                             case "usuarioresponsable":
@@ -815,8 +807,7 @@ namespace DigitalStorage
                             // "E" stays positive here, unlike CFD and CFDI. A missing
                             // tipocomprobante term also leaves it positive.
                             case "total":
-                                var totalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal totalConvert);
                                 try
                                 {
                                     if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "egreso")
@@ -837,8 +828,7 @@ namespace DigitalStorage
                             // Monto is taken as it is, with no sign rule, so an expense row can
                             // show a negative total next to a positive amount.
                             case "monto":
-                                var montoConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out montoConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal montoConvert);
                                 ((PVPayments)result).Monto = montoConvert;
                                 break;
 
@@ -947,8 +937,7 @@ namespace DigitalStorage
                                 break;
 
                             case "total":
-                                var totalConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out totalConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal totalConvert);
                                 try
                                 {
                                     if (listIndexTerms.First(otherTerm => otherTerm.Name == "tipocomprobante").Value != "egreso")
@@ -967,8 +956,7 @@ namespace DigitalStorage
                                 break;
 
                             case "monto":
-                                var montoConvert = new decimal();
-                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out montoConvert);
+                                decimal.TryParse(term.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal montoConvert);
                                 ((PVPayments)result).Monto = montoConvert;
                                 break;
 
