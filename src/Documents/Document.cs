@@ -98,8 +98,7 @@ namespace DigitalStorage.Documents
         /// </summary>
         DateTime? ParseFecha()
         {
-            DateTime fecha;
-            return DateTime.TryParseExact(_fecha, "s", CultureInfo.InvariantCulture, DateTimeStyles.None, out fecha) ? fecha : (DateTime?)null;
+            return DateTime.TryParseExact(_fecha, "s", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime fecha) ? fecha : null;
         }
         #endregion
     }
